@@ -1,0 +1,10 @@
+namespace TopDown.Biochemistry
+{
+    public interface IModificationType
+    {
+        /// <summary>
+        /// Hex digits without a leading '#', as "ffa500".
+        /// </summary>
+        string Color { get; }
+    }
+}

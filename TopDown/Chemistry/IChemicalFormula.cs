@@ -1,0 +1,9 @@
+namespace TopDown.Chemistry
+{
+    /// <summary>
+    /// An elemental composition.
+    /// </summary>
+    public interface IChemicalFormula
+    {
+    }
+}
