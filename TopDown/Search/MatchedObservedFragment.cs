@@ -4,10 +4,10 @@ namespace TopDown.Search
 {
     public class MatchedObservedFragment : IMatchedObservedFragment
     {
-        public MatchedObservedFragment(IInferredNeutralMass matchingFragment, double theoreticalMass)
+        public MatchedObservedFragment(IInferredNeutralMass matchingFragment, double observedNeutralMass, double theoreticalMass)
         {
             MatchingFragment = matchingFragment;
-            MassDifferenceDaltons = matchingFragment.Mass - theoreticalMass;
+            MassDifferenceDaltons = observedNeutralMass - theoreticalMass;
             MassDifferencePpm = MassDifferenceDaltons / theoreticalMass * 1e6;
         }
 
