@@ -1,5 +1,4 @@
 using System.Windows;
-using TopDown.Windows.ProSightLite;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using System.Globalization;
