@@ -3,7 +3,8 @@ using GalaSoft.MvvmLight.Command;
 using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
-using TopDown.Interfaces;
+using System.Linq;
+using System.Net.Http;
 using TopDown.Windows;
 using System.Text.RegularExpressions;
 using GalaSoft.MvvmLight;
@@ -41,6 +42,8 @@ namespace ProSightLite
             SearchAccessionCommand = new RelayCommand(SearchAccessionCommandAux);
         }
 
+        private static readonly HttpClient Client = new HttpClient();
+
         public RelayCommand SearchAccessionCommand { get; set; }
         private void SearchAccessionCommandAux()
         {
@@ -51,6 +54,24 @@ namespace ProSightLite
             {
                 try
                 {
+                    var url = Properties.Settings.Default.UniProtServiceUrl.TrimEnd('/') + "/uniprotkb/" + Uri.EscapeDataString(AccessionToSearch ?? string.Empty) + ".fasta";
+                    using (var response = Client.GetAsync(url).Result)
+                    {
+                        var lines = response.IsSuccessStatusCode ? response.Content.ReadAsStringAsync().Result.Split('\n') : new string[0];
+                        if (lines.Length > 1 && lines[0].StartsWith(">"))
+                        {
+                            // The header reads ">sp|P69905|HBA_HUMAN Hemoglobin subunit alpha OS=...":
+                            // the protein name stands between the entry name and " OS=".
+                            var header = lines[0].Trim();
+                            var name = header.IndexOf(' ') < 0 ? header.Substring(1) : header.Substring(header.IndexOf(' ') + 1);
+                            Description = name.IndexOf(" OS=") < 0 ? name : name.Substring(0, name.IndexOf(" OS="));
+                            ProteinSequence = string.Concat(lines.Skip(1).Select(x => x.Trim()));
+                        }
+                    }
+                }
+                catch (AggregateException)
+                {
+                    // A failed request leaves the fields as they were.
                 }
                 finally
                 {
