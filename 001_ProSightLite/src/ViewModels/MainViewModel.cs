@@ -1970,7 +1970,7 @@ namespace ProSightLite.ViewModels
                 {
                     foreach (var item in modifications)
                     {
-                        SetModification(sequence[item.Index], item);
+                        SetModification(sequence[item.Index], (item as Biochemistry.IndexedModification)?.Modification ?? item);
                     }
                 }
 

@@ -1,4 +1,5 @@
 using System;
+using ProSightLite;
 using TopDown.Biochemistry;
 
 namespace TopDown.ProteoformUI.ViewModels
@@ -32,11 +33,11 @@ namespace TopDown.ProteoformUI.ViewModels
                 // throwing.
                 if (!double.TryParse(value, out var mass))
                 {
-                    Modification = new CustomMassModification(0.0);
+                    Modification = ProSightLiteCustomModification.Create();
                     throw new Exception("Can't parse mass.");
                 }
 
-                Modification = new CustomMassModification(mass);
+                Modification = ProSightLiteCustomModification.Create(mass);
             }
         }
 
@@ -46,11 +47,11 @@ namespace TopDown.ProteoformUI.ViewModels
         /// </summary>
         public static CustomMassModificationGroupViewModel Create(double monoisotopicMass = 0.0, double averageMass = 0.0)
         {
-            IModification modification = new CustomMassModification(monoisotopicMass);
+            IModification modification = ProSightLiteCustomModification.Create(monoisotopicMass, averageMass);
             return new CustomMassModificationGroupViewModel { Modification = modification };
         }
 
-        public static CustomMassModificationGroupViewModel Create(CustomMassModification modification)
+        public static CustomMassModificationGroupViewModel Create(ProSightLiteCustomModification modification)
         {
             if (modification == null)
             {

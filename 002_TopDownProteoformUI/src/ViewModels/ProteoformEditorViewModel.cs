@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
+using ProSightLite;
 using TopDown.Biochemistry;
 using TopDown.FragmentMap.ViewModels;
 using TopDown.Windows;
@@ -282,7 +283,7 @@ namespace TopDown.ProteoformUI.ViewModels
 
             // Nothing extra is needed when the item is unmodified, or when the custom-mass entry
             // already carries its modification.
-            var skipAddDefaultModification = !SelectedTerminus.IsModified || modification is CustomMassModification;
+            var skipAddDefaultModification = !SelectedTerminus.IsModified || modification is ProSightLiteCustomModification;
 
             foreach (var roleName in sequenceRoleModificationRoles)
             {
@@ -339,7 +340,7 @@ namespace TopDown.ProteoformUI.ViewModels
             var sequenceRoleModificationRoles = new[] { "Common", "Uncommon", "Glycosylation" };
             var modificationGroups = _informationProvider.GetModificationGroups().ToList();
 
-            var skipAddDefaultModification = !SelectedAminoAcid.IsModified || modification is CustomMassModification;
+            var skipAddDefaultModification = !SelectedAminoAcid.IsModified || modification is ProSightLiteCustomModification;
 
             foreach (var roleName in sequenceRoleModificationRoles)
             {
@@ -393,9 +394,9 @@ namespace TopDown.ProteoformUI.ViewModels
         {
             CustomMassModificationGroupViewModel customMassViewModel;
 
-            if (isModified && modification is CustomMassModification)
+            if (isModified && modification is ProSightLiteCustomModification)
             {
-                customMassViewModel = CustomMassModificationGroupViewModel.Create(modification as CustomMassModification);
+                customMassViewModel = CustomMassModificationGroupViewModel.Create(modification as ProSightLiteCustomModification);
             }
             else
             {
