@@ -33,16 +33,6 @@ namespace TopDown.Diagrams
         /// </summary>
         public string GetSvg(string sequence, int aminoAcidsPerRow, IEnumerable<IMatchedTheoreticalFragment> fragments, List<SvgHighlight> highlights)
         {
-            if (sequence == null)
-            {
-                throw new ArgumentNullException(nameof(sequence));
-            }
-
-            if (aminoAcidsPerRow < 1)
-            {
-                throw new ArgumentOutOfRangeException(nameof(aminoAcidsPerRow), aminoAcidsPerRow, "At least one residue per row is needed.");
-            }
-
             int length = sequence.Length;
             int rows = Math.Max(1, (length + aminoAcidsPerRow - 1) / aminoAcidsPerRow);
 
@@ -64,9 +54,9 @@ namespace TopDown.Diagrams
 
             var letterColors = new Dictionary<int, string>();
             var backgrounds = new XElement(Svg + "g", new XAttribute("class", "highlights"));
-            foreach (var highlight in highlights ?? Enumerable.Empty<SvgHighlight>())
+            foreach (var highlight in highlights)
             {
-                if (highlight == null || highlight.Index < -1 || highlight.Index > length)
+                if (highlight.Index < -1 || highlight.Index > length)
                 {
                     continue;
                 }
@@ -107,8 +97,8 @@ namespace TopDown.Diagrams
                 new XAttribute("class", "cleavages"),
                 new XAttribute("fill", "none"),
                 new XAttribute("stroke-width", "1.5"));
-            var sites = (fragments ?? Enumerable.Empty<IMatchedTheoreticalFragment>())
-                .Where(f => f != null && f.IonType != null && f.CleavageSiteIndex >= 1 && f.CleavageSiteIndex < length)
+            var sites = fragments
+                .Where(f => f.CleavageSiteIndex >= 1 && f.CleavageSiteIndex < length)
                 .GroupBy(f => (f.CleavageSiteIndex, f.IonType.Terminus))
                 .OrderBy(g => g.Key.CleavageSiteIndex)
                 .ThenBy(g => g.Key.Terminus);
@@ -130,7 +120,7 @@ namespace TopDown.Diagrams
                 new XAttribute("x", Format(x)),
                 new XAttribute("y", Format(y)),
                 new XAttribute("font-size", Format(fontSize)),
-                new XAttribute("fill", letterColors.TryGetValue(index, out var color) && color != null ? color : "#000"),
+                new XAttribute("fill", letterColors.TryGetValue(index, out var color) ? color : "#000"),
                 text);
         }
 
@@ -150,7 +140,7 @@ namespace TopDown.Diagrams
                 new XAttribute("data-site", cleavageSiteIndex.ToString(CultureInfo.InvariantCulture)),
                 new XAttribute("stroke", nTerminal ? NIonColor : CIonColor),
                 new XAttribute("d", $"M {Format(x)} {Format(start)} L {Format(x)} {Format(tip)} L {Format(hook)} {Format(tip)}"),
-                new XElement(Svg + "title", string.Join(", ", fragments.Select(f => f.Name).Where(n => !string.IsNullOrEmpty(n)))));
+                new XElement(Svg + "title", string.Join(", ", fragments.Select(f => f.Name))));
         }
 
         private static (double X, double Y) GetSlotCenter(int index, int length, int perRow)

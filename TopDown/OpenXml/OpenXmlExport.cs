@@ -9,8 +9,7 @@ namespace TopDown.OpenXml
 {
     /// <summary>
     /// Writes a table to an .xlsx workbook with a single sheet: a header row from the columns,
-    /// then one row per data row. Numbers become numeric cells, booleans boolean cells, null an
-    /// empty cell and anything else an inline string.
+    /// then one row per data row. Numbers become numeric cells and anything else an inline string.
     /// </summary>
     public class OpenXmlExport
     {
@@ -22,11 +21,6 @@ namespace TopDown.OpenXml
         /// </summary>
         public void CreatePackage(string path, List<ExportColumn> columns, List<IList<object>> rows)
         {
-            if (columns == null)
-            {
-                throw new ArgumentNullException(nameof(columns));
-            }
-
             using (var document = SpreadsheetDocument.Create(path, SpreadsheetDocumentType.Workbook))
             {
                 var workbookPart = document.AddWorkbookPart();
@@ -38,24 +32,18 @@ namespace TopDown.OpenXml
                 var headerRow = new Row { RowIndex = 1U };
                 for (int i = 0; i < columns.Count; i++)
                 {
-                    headerRow.Append(CreateCell(GetReference(i, 1), columns[i]?.Header));
+                    headerRow.Append(CreateCell(GetReference(i, 1), columns[i].Header));
                 }
 
                 sheetData.Append(headerRow);
 
                 uint rowIndex = 2;
-                foreach (var values in rows ?? new List<IList<object>>())
+                foreach (var values in rows)
                 {
                     var row = new Row { RowIndex = rowIndex };
-                    if (values != null)
+                    for (int i = 0; i < values.Count; i++)
                     {
-                        for (int i = 0; i < values.Count; i++)
-                        {
-                            if (values[i] != null)
-                            {
-                                row.Append(CreateCell(GetReference(i, rowIndex), values[i]));
-                            }
-                        }
+                        row.Append(CreateCell(GetReference(i, rowIndex), values[i]));
                     }
 
                     sheetData.Append(row);
@@ -79,46 +67,18 @@ namespace TopDown.OpenXml
         private static Cell CreateCell(string reference, object value)
         {
             var cell = new Cell { CellReference = reference };
-            switch (value)
+            if (value is int || value is long || value is float || value is double || value is decimal)
             {
-                case null:
-                    break;
-                case bool flag:
-                    cell.DataType = CellValues.Boolean;
-                    cell.CellValue = new CellValue(flag ? "1" : "0");
-                    break;
-                case double number when double.IsNaN(number) || double.IsInfinity(number):
-                    SetText(cell, number.ToString(CultureInfo.InvariantCulture));
-                    break;
-                case float number when float.IsNaN(number) || float.IsInfinity(number):
-                    SetText(cell, number.ToString(CultureInfo.InvariantCulture));
-                    break;
-                case byte _:
-                case sbyte _:
-                case short _:
-                case ushort _:
-                case int _:
-                case uint _:
-                case long _:
-                case ulong _:
-                case float _:
-                case double _:
-                case decimal _:
-                    cell.DataType = CellValues.Number;
-                    cell.CellValue = new CellValue(((IFormattable)value).ToString(null, CultureInfo.InvariantCulture));
-                    break;
-                default:
-                    SetText(cell, Convert.ToString(value, CultureInfo.InvariantCulture));
-                    break;
+                cell.DataType = CellValues.Number;
+                cell.CellValue = new CellValue(((IFormattable)value).ToString(null, CultureInfo.InvariantCulture));
+            }
+            else
+            {
+                cell.DataType = CellValues.InlineString;
+                cell.InlineString = new InlineString(new Text(Convert.ToString(value, CultureInfo.InvariantCulture)));
             }
 
             return cell;
-        }
-
-        private static void SetText(Cell cell, string text)
-        {
-            cell.DataType = CellValues.InlineString;
-            cell.InlineString = new InlineString(new Text(text ?? string.Empty) { Space = SpaceProcessingModeValues.Preserve });
         }
 
         private static string GetReference(int columnIndex, uint rowIndex)
