@@ -35,10 +35,7 @@ namespace TopDown.Proteomics
             }
         }
 
-        /// <summary>
-        /// Reads data laid out as the embedded file.
-        /// </summary>
-        public static InMemoryCoreInformationProvider Create(Stream stream)
+        private static InMemoryCoreInformationProvider Create(Stream stream)
         {
             var root = JsonDocument.Parse(stream).RootElement;
             var provider = new InMemoryCoreInformationProvider
