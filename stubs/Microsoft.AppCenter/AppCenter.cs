@@ -18,20 +18,6 @@ namespace Microsoft.AppCenter
         private static bool _isStarted;
 
         /// <summary>
-        /// True after <see cref="Start"/> has been called.
-        /// </summary>
-        public static bool Configured
-        {
-            get
-            {
-                lock (_sync)
-                {
-                    return _isStarted;
-                }
-            }
-        }
-
-        /// <summary>
         /// Keeps a two-letter country code that is added to every recorded line.
         /// </summary>
         public static void SetCountryCode(string countryCode)
@@ -51,16 +37,10 @@ namespace Microsoft.AppCenter
             lock (_sync)
             {
                 _isStarted = true;
-                foreach (var service in services ?? Array.Empty<Type>())
-                {
-                    if (service != null)
-                    {
-                        _services.Add(service);
-                    }
-                }
+                _services.UnionWith(services);
             }
 
-            Trace.WriteLine("[AppCenter] Started: " + string.Join(", ", (services ?? Array.Empty<Type>()).Where(s => s != null).Select(s => s.Name)));
+            Trace.WriteLine("[AppCenter] Started: " + string.Join(", ", services.Select(s => s.Name)));
         }
 
         /// <summary>

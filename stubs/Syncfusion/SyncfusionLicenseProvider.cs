@@ -9,33 +9,7 @@ namespace Syncfusion.Licensing
     /// </summary>
     public static class SyncfusionLicenseProvider
     {
-        private static readonly object _sync = new object();
         private static string _registeredKey;
-
-        /// <summary>
-        /// The last key passed to <see cref="RegisterLicense"/>, or null.
-        /// </summary>
-        internal static string RegisteredKey
-        {
-            get
-            {
-                lock (_sync)
-                {
-                    return _registeredKey;
-                }
-            }
-        }
-
-        /// <summary>
-        /// True if a key was registered, whether or not it is valid.
-        /// </summary>
-        public static bool IsRegistered
-        {
-            get
-            {
-                return RegisteredKey != null;
-            }
-        }
 
         /// <summary>
         /// Always false: the stand-in accepts no key as valid.
@@ -53,10 +27,7 @@ namespace Syncfusion.Licensing
         /// </summary>
         public static void RegisterLicense(string key)
         {
-            lock (_sync)
-            {
-                _registeredKey = key;
-            }
+            _registeredKey = key;
 
             Trace.WriteLine("[Syncfusion] Licence key registered; the stand-in accepts no key as valid.");
         }
