@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 
 namespace ProSightLite.Dialogs
 {
@@ -14,9 +15,13 @@ namespace ProSightLite.Dialogs
 
         private void BtnOkClick(object sender, RoutedEventArgs e)
         {
-            // Closes only when the view model reports no errors; any other DataContext also keeps
-            // the dialog open.
-            if (DataContext is ExperimentalDataViewModel viewModel && !viewModel.HasErrors)
+            // Enter clicks OK without moving focus, so the boxes that update on focus loss are
+            // pushed first. Closes only when the view model reports no errors and the tolerance
+            // text was readable; any other DataContext also keeps the dialog open.
+            txtPrecursorMass.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
+            txtFragmentTolerance.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
+            if (DataContext is ExperimentalDataViewModel viewModel && !viewModel.HasErrors
+                && !Validation.GetHasError(txtFragmentTolerance))
             {
                 DialogResult = true;
             }

@@ -14,7 +14,15 @@ public partial class SequenceDialog : Window
 
     private void BtnOkClick(object sender, RoutedEventArgs e)
     {
-        // Setting this closes the modal dialog; ShowDialog then returns true.
-        DialogResult = true;
+        // Closes only when the view model reports no errors; setting DialogResult closes the
+        // modal dialog and ShowDialog then returns true.
+        if (DataContext is SequenceViewModel viewModel && !viewModel.HasErrors)
+        {
+            DialogResult = true;
+        }
+        else
+        {
+            e.Handled = true;
+        }
     }
 }

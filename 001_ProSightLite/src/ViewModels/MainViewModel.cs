@@ -1726,6 +1726,8 @@ namespace ProSightLite.ViewModels
             var viewModel = new SequenceViewModel
             {
                 ProteinSequence = ProteinSequence,
+                AccessionToSearch = ProteinAccession,
+                Description = ProteinDescription,
                 FixedModifications = new ObservableCollection<ModificationsAminoAcidViewModel>(FixedModifications.Select(
                     x => new ModificationsAminoAcidViewModel
                     {
