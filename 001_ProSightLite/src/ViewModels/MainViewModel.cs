@@ -1433,9 +1433,9 @@ namespace ProSightLite.ViewModels
                     serializer.Serialize(writer, pcs);
                     writer.Close();
                 }
-            }
 
-            IsFileDirty = false;
+                IsFileDirty = false;
+            }
         }
 
         private void SaveFileAsCommandAux()
