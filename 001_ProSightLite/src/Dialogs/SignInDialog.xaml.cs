@@ -1,5 +1,6 @@
 using ProSightLite.ViewModels;
 using Microsoft.Toolkit.Win32.UI.Controls.Interop.WinRT;
+using System.Web;
 using System.Windows;
 using System.Windows.Navigation;
 
@@ -28,8 +29,8 @@ public partial class SignInDialog : Window
             // Without "?code=", Code stays null but the dialog still reports true.
             if (e.Uri.Query.Contains("?code="))
             {
-                // Keeps everything after the first '=': "?code=abc&state=x" gives "abc&state=x".
-                Code = e.Uri.Query.Substring(e.Uri.Query.IndexOf("=") + 1);
+                // Takes the code parameter alone: "?code=abc&state=x" gives "abc".
+                Code = HttpUtility.ParseQueryString(e.Uri.Query)["code"];
             }
 
             // Stops the web view from loading the redirect address.

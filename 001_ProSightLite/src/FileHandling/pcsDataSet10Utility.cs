@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -42,11 +43,11 @@ namespace ProSightLite.FileHandling
                 ? (double?)null
                 : experiment.observations.precursor.mass;
             vm.FragmentText = string.Join(Environment.NewLine,
-                experiment.observations.fragmentList.fragment.Select(x => x.mass));
+                experiment.observations.fragmentList.fragment.Select(x => x.mass.ToString(CultureInfo.InvariantCulture)));
 
             // The tolerance is rebuilt as text, such as 10 followed by the unit name, so
             // Tolerance.Create receives the same kind of text a user would type.
-            vm.FragmentTolerance = Tolerance.Create(instrument.fragmentTolerance.value + instrument.fragmentTolerance.type.ToString());
+            vm.FragmentTolerance = Tolerance.Create(instrument.fragmentTolerance.value.ToString(CultureInfo.InvariantCulture) + instrument.fragmentTolerance.type.ToString());
             // Charge 0 means a neutral mass and any other charge means a +1 mass. GetState writes
             // only 0 or 1.
             vm.IsNeutralMass = experiment.observations.precursor.charge == 0;
@@ -304,7 +305,7 @@ namespace ProSightLite.FileHandling
                     new pcsDataSetExperimentObservationsFragmentListFragment
                     {
                         id = Convert.ToUInt32(i + 1),
-                        mass = Convert.ToDouble(match.Value),
+                        mass = Convert.ToDouble(match.Value, CultureInfo.InvariantCulture),
                         intensity = 1.0
                     };
             }
@@ -317,7 +318,7 @@ namespace ProSightLite.FileHandling
             };
             // Records which modification sets are actually used, so that only those sources are
             // listed in the metadata. Custom modifications belong to no set and are left out.
-            var modificationSetIds = new HashSet<string>();
+            var modificationSetIds = new HashSet<string>(fixedModifications.Select(x => x.modificationSourceID));
             if (vm.SequenceDisplayInfo.NTerminus.IsModified)
             {
                 // SingleOrDefault throws if a terminus holds more than one modification.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using TopDown;
@@ -39,10 +40,10 @@ namespace ProSightLite.FileHandling
             vm.PrecursorMass = experiment.observations.precursor.mass > 0 ? experiment.observations.precursor.mass : default(double?);
             // Fragment masses are joined one per line, the same layout GetState parses back with
             // its number regex.
-            vm.FragmentText = string.Join(Environment.NewLine, experiment.observations.fragmentList.fragment.Select(x => x.mass));
+            vm.FragmentText = string.Join(Environment.NewLine, experiment.observations.fragmentList.fragment.Select(x => x.mass.ToString(CultureInfo.InvariantCulture)));
             // The tolerance is rebuilt from its text form, value followed by unit name, for
             // example 10 and ppm give "10ppm".
-            vm.FragmentTolerance = Tolerance.Create(instrument.fragmentTolerance.value + instrument.fragmentTolerance.type.ToString());
+            vm.FragmentTolerance = Tolerance.Create(instrument.fragmentTolerance.value.ToString(CultureInfo.InvariantCulture) + instrument.fragmentTolerance.type.ToString());
             // Charge zero means neutral mass. Any other charge is treated as a +1 charge mass,
             // since GetState only ever writes 0 or 1.
             vm.IsNeutralMass = experiment.observations.precursor.charge == 0;
@@ -328,7 +329,7 @@ namespace ProSightLite.FileHandling
                 experiment.observations.fragmentList.fragment[i] = new pcsDataSetExperimentObservationsFragmentListFragment
                 {
                     id = Convert.ToUInt32(i+1),
-                    mass = Convert.ToDouble(value.Value),
+                    mass = Convert.ToDouble(value.Value, CultureInfo.InvariantCulture),
                     intensity = 1
                 };
             }
@@ -342,7 +343,7 @@ namespace ProSightLite.FileHandling
 
             // Collects only the modification sets that the written modifications actually use.
             // This list limits modificationSourceList at the end of the method.
-            var modificationSetIds = new HashSet<string>();
+            var modificationSetIds = new HashSet<string>(fixedModifications.Select(x => x.modificationSourceID));
 
             if (vm.SequenceDisplayInfo.NTerminus.IsModified)
             {

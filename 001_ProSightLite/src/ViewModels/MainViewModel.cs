@@ -1587,23 +1587,33 @@ namespace ProSightLite.ViewModels
                     // is applied; SetActiveFileInfo clears the flag again.
                     _isLoadingFile = true;
 
-                    // Only the first two lines are searched for the 1.1 namespace; any other file
-                    // is read as 1.0.
-                    if (File.ReadLines(fileInfo.FullName).Take(2).Any(x => x.Contains("http://www.topdownproteomics.org/ms/pcsml/1.1")))
+                    try
                     {
-                        var pcs = ParsePcml<pcsDataSet11>(fileInfo.FullName);
+                        // Only the first two lines are searched for the 1.1 namespace; any other file
+                        // is read as 1.0.
+                        if (File.ReadLines(fileInfo.FullName).Take(2).Any(x => x.Contains("http://www.topdownproteomics.org/ms/pcsml/1.1")))
+                        {
+                            var pcs = ParsePcml<pcsDataSet11>(fileInfo.FullName);
 
-                        // The state is cleared only after parsing succeeds, so a file that fails
-                        // to parse leaves the current document as it was.
-                        ClearState();
-                        pcsDataSet11Utility.LoadState(this, pcs);
+                            // The state is cleared only after parsing succeeds, so a file that fails
+                            // to parse leaves the current document as it was.
+                            ClearState();
+                            pcsDataSet11Utility.LoadState(this, pcs);
+                        }
+                        else
+                        {
+                            var pcs = ParsePcml<pcsDataSet10>(fileInfo.FullName);
+
+                            ClearState();
+                            pcsDataSet10Utility.LoadState(this, pcs);
+                        }
                     }
-                    else
+                    catch
                     {
-                        var pcs = ParsePcml<pcsDataSet10>(fileInfo.FullName);
-
-                        ClearState();
-                        pcsDataSet10Utility.LoadState(this, pcs);
+                        // A file that fails to load leaves no load running, so later edits mark the
+                        // document dirty again.
+                        _isLoadingFile = false;
+                        throw;
                     }
 
                     SetActiveFileInfo(fileInfo);
