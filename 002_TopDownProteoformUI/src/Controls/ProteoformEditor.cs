@@ -142,7 +142,7 @@ namespace TopDown.ProteoformUI.Controls
 
                 var sequenceDisplayInfo = ProteoformEditorViewModel.SequenceDisplayInfo;
                 proteoformGraph.SetBinding(FragmentMapDisplay.SequenceDisplayInfoProperty, new Binding { Source = sequenceDisplayInfo });
-                proteoformGraph.SetBinding(FragmentMapDisplay.ItemsPerRowProperty, new Binding { Source = sequenceDisplayInfo });
+                proteoformGraph.SetBinding(FragmentMapDisplay.ItemsPerRowProperty, new Binding(ProteoformEditorViewModel.ItemsPerRowPropertyName) { Source = ProteoformEditorViewModel });
 
 
                 // Fixed width with unlimited height: the map wraps as on screen and the grid takes

@@ -149,14 +149,23 @@ namespace TopDown.ProteoformUI.ViewModels
                 return;
             }
 
+            var sequence = _sequence;
             // Upper-cases and removes all whitespace so that each remaining character is one
             // residue. For example, "ac dE" becomes "ACDE".
-            var cleanedSequence = Regex.Replace(_sequence.ToUpper(), @"\s", string.Empty);
+            var cleanedSequence = Regex.Replace(sequence.ToUpper(), @"\s", string.Empty);
             // The map is built off the UI thread. The await resumes on the captured context, so
             // the assignment happens back on the calling thread.
-            ProteoformEditorViewModel.SequenceDisplayInfo = await Task.Run(() =>
+            var sequenceDisplayInfo = await Task.Run(() =>
                 FragmentMapUtility.CreateSequenceDisplayInfo(InformationProvider, cleanedSequence, null, null));
 
+            // The text changed while this map was built: the newer edit's own check or rebuild
+            // decides the map and IsSequenceValid.
+            if (_sequence != sequence)
+            {
+                return;
+            }
+
+            ProteoformEditorViewModel.SequenceDisplayInfo = sequenceDisplayInfo;
             IsSequenceValid = true;
         }
     }

@@ -156,6 +156,13 @@ namespace TopDown.ProteoformUI.ViewModels
                     return;
                 }
                 _selectedTerminus = value;
+                // A terminus and a residue are never selected together, so a modification picked
+                // now goes to the terminus.
+                if (value != null)
+                {
+                    SelectedAminoAcid = null;
+                }
+
                 RaisePropertyChanged(SelectedTerminusPropertyName);
                 // Same order as for a residue: notify first, then rebuild the list for the
                 // terminus.
