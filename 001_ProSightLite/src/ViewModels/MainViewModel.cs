@@ -1660,8 +1660,8 @@ namespace ProSightLite.ViewModels
         }
 
         /// <summary>
-        /// Returns false to cancel the window close; choosing Yes saves first and then lets it
-        /// close.
+        /// Returns false to cancel the window close; choosing Yes saves first and lets it close
+        /// only once the changes are saved, so a cancelled save dialog keeps the window open.
         /// </summary>
         public bool HandleWindowClose()
         {
@@ -1676,6 +1676,7 @@ namespace ProSightLite.ViewModels
                 if (result == MessageBoxResult.Yes)
                 {
                     SaveFileCommandAux();
+                    return !IsFileDirty;
                 }
             }
 
