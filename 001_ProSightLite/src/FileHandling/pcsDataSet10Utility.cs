@@ -76,7 +76,7 @@ namespace ProSightLite.FileHandling
             // Collects the fixed modification applied to each residue so the sequence can be
             // filled in with them later. Dictionary.Add throws if the same residue appears twice
             // in the fixed modification list.
-            var fixedModificationAddedDephasing = new Dictionary<IResidue, IModification>();
+            var aminoAcidsToModifications = new Dictionary<IResidue, IModification>();
             // Resets each residue to its first entry, the "None" option, before the stored
             // modifications are applied. Otherwise choices already on screen would remain
             // alongside the loaded ones.
@@ -115,7 +115,7 @@ namespace ProSightLite.FileHandling
                                     item.Modifications[0].IsChecked = false;
                                     modItem.IsChecked = true;
                                     foundMod = true;
-                                    fixedModificationAddedDephasing.Add(item.AminoAcid, dataModification);
+                                    aminoAcidsToModifications.Add(item.AminoAcid, dataModification);
                                     break;
                                 }
                             }
@@ -136,7 +136,7 @@ namespace ProSightLite.FileHandling
                                     // Inserting at position 1 keeps "None" first, which both the
                                     // reset loop and the unchecking of entry 0 rely on.
                                     item.Modifications.Insert(1, newModViewModel);
-                                    fixedModificationAddedDephasing.Add(item.AminoAcid, dataModification);
+                                    aminoAcidsToModifications.Add(item.AminoAcid, dataModification);
                                 }
                             }
                         }
@@ -160,7 +160,7 @@ namespace ProSightLite.FileHandling
                                     new ModificationViewModel(residue) { Value = dataModification, IsChecked = true},
                                 }
                             };
-                            fixedModificationAddedDephasing.Add(modAa.AminoAcid, dataModification);
+                            aminoAcidsToModifications.Add(modAa.AminoAcid, dataModification);
                             vm.FixedModifications.Add(modAa);
                         }
                     }
@@ -181,18 +181,18 @@ namespace ProSightLite.FileHandling
             // Modifications are only applied when there is a sequence to place them on.
             if (!string.IsNullOrEmpty(vm.ProteinSequence))
             {
-                 vm.FillInSequenceIfNeeded(fixedModificationAddedDephasing, GetModifications(vm, experiment.hypothesis), nTermMod, cTermMod);
+                 vm.FillInSequenceIfNeeded(aminoAcidsToModifications, GetModifications(vm, experiment.hypothesis), nTermMod, cTermMod);
             }
         }
 
         private static IModification? GetTerminalModification(MainViewModel vm, terminalModification modification)
         {
-            IModification? nTermMod = null;
+            IModification? terminalModification = null;
             if (modification != null)
             {
-                nTermMod = vm.InformationProvider.GetModification(modification.modificationSourceID, modification.modificationID);
+                terminalModification = vm.InformationProvider.GetModification(modification.modificationSourceID, modification.modificationID);
             }
-            return nTermMod;
+            return terminalModification;
         }
 
         /// <summary>

@@ -405,16 +405,16 @@ namespace ProSightLite.ViewModels
         /// </summary>
         private T ParsePcml<T>(string filePath)
         {
-            var cerealizer1 = new XmlSerializer(typeof(T));
+            var serializer = new XmlSerializer(typeof(T));
 
-            T mzSettings;
+            T dataSet;
             using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
-                mzSettings = (T)cerealizer1.Deserialize(fs);
+                dataSet = (T)serializer.Deserialize(fs);
                 fs.Close();
             }
 
-            return mzSettings;
+            return dataSet;
         }
 
         #endregion
@@ -1308,7 +1308,7 @@ namespace ProSightLite.ViewModels
             OpenFileCommand = new RelayCommand(OpenFileCommandAux, false);
             SaveFileCommand = new RelayCommand(SaveFileCommandAux, false);
             SaveFileAsCommand = new RelayCommand(SaveFileAsCommandAux, false);
-            HyperLinkCommand = new RelayCommand<string>(HyperLinkCommandCommandAux, false);
+            HyperLinkCommand = new RelayCommand<string>(HyperLinkCommandAux, false);
             ExperimentalDataCommand = new RelayCommand(ExperimentalDataCommandAux, false);
             SequenceCommand = new RelayCommand(SequenceCommandAux, false);
             SvgCommand = new RelayCommand(SvgCommandAux, false);
@@ -1457,7 +1457,7 @@ namespace ProSightLite.ViewModels
 
         }
 
-        private void HyperLinkCommandCommandAux(string url)
+        private void HyperLinkCommandAux(string url)
         {
             WindowsUtility.LaunchWebBrowser(url);
         }
@@ -1866,13 +1866,13 @@ namespace ProSightLite.ViewModels
 
                 // A sequence of n residues has n - 1 cleavage sites; for example, 25 distinct
                 // sites in a 100-residue protein gives 25 / 99 ≈ 0.2525.
-                var residueCount = candidate.Residues.Length - 1;
+                var cleavageSiteCount = candidate.Residues.Length - 1;
                 var distinctMatchedCleavageSites = Hit.MatchedTheoreticalFragments
                     .Select(x => x.CleavageSiteIndex)
                     .Distinct()
                     .Count();
 
-                PercentInterResidueExplained = (double)distinctMatchedCleavageSites / residueCount;
+                PercentInterResidueExplained = (double)distinctMatchedCleavageSites / cleavageSiteCount;
                 PcsScore = CalculatePcs();
             }
             else

@@ -121,19 +121,19 @@ namespace TopDown.ProteoformUI.ViewModels
         }
 
         public const string ProteoformEditorViewModelPropertyName = "ProteoformEditorViewModel";
-        private ProteoformEditorViewModel _ProteoformEditorViewModel;
+        private ProteoformEditorViewModel _proteoformEditorViewModel;
 
         public ProteoformEditorViewModel ProteoformEditorViewModel
         {
-            get => _ProteoformEditorViewModel;
+            get => _proteoformEditorViewModel;
             set
             {
-                if (_ProteoformEditorViewModel == value)
+                if (_proteoformEditorViewModel == value)
                 {
                     return;
                 }
 
-                _ProteoformEditorViewModel = value;
+                _proteoformEditorViewModel = value;
                 RaisePropertyChanged(ProteoformEditorViewModelPropertyName);
             }
         }
