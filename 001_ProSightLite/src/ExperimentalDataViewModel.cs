@@ -152,7 +152,6 @@ namespace ProSightLite
         /// </summary>
         public static ValidationResult FragmentMassesTextValidate(object obj, ValidationContext context)
         {
-            var viewModel = (ExperimentalDataViewModel)context.ObjectInstance;
             return ValidationResult.Success;
         }
 

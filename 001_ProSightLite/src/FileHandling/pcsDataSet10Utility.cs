@@ -281,7 +281,7 @@ namespace ProSightLite.FileHandling
             {
                 mass = vm.PrecursorMass ?? 0.0,
                 type = vm.PrecursorMassType == MassType.Monoisotopic ? massType.Monoisotopic : massType.Average,
-                charge = Convert.ToInt32(vm.IsNeutralMass ? 0 : 1)
+                charge = vm.IsNeutralMass ? 0 : 1
             };
 
             experiment.observations.fragmentList = new pcsDataSetExperimentObservationsFragmentList

@@ -302,7 +302,7 @@ namespace ProSightLite.FileHandling
             {
                 mass = vm.PrecursorMass.GetValueOrDefault(), 
                 type = vm.PrecursorMassType == MassType.Monoisotopic ? massType.Monoisotopic: massType.Average,
-                charge = Convert.ToInt32(vm.IsNeutralMass ? 0 : 1)
+                charge = vm.IsNeutralMass ? 0 : 1
             };
 
             // Single throws unless exactly one fragmentation method is checked.

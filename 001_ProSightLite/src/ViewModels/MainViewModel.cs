@@ -1581,8 +1581,6 @@ namespace ProSightLite.ViewModels
             {
                 if (fileInfo.Extension.ToLower() == ".pcml")
                 {
-                    var serializer10 = new XmlSerializer(typeof(pcsDataSet10));
-
                     // Stops SetModification from marking the document dirty while the file's state
                     // is applied; SetActiveFileInfo clears the flag again.
                     _isLoadingFile = true;
@@ -2062,7 +2060,7 @@ namespace ProSightLite.ViewModels
             for (int i = 0; i < sequence.Count; i++)
             {
                 var item = sequence[i];
-                Biochemistry.IResidue newAminoAcid = item.Residue as Biochemistry.IResidue;
+                Biochemistry.IResidue newAminoAcid = item.Residue;
                 // In a one-residue sequence, only the N-terminal modification is applied, because
                 // of the else-if.
                 if (i == 0 && SequenceDisplayInfo.NTerminus.IsModified)
@@ -2131,7 +2129,7 @@ namespace ProSightLite.ViewModels
         {
             if (modification is ProSightLiteCustomModification)
             {
-                if ((modification as ProSightLiteCustomModification).GetDeltaMass(MassType.Monoisotopic) == 0)
+                if (modification.GetDeltaMass(MassType.Monoisotopic) == 0)
                 {
                     return null;
                 }
@@ -2167,10 +2165,10 @@ namespace ProSightLite.ViewModels
             // Pulls unsigned decimals out of the text, so any separators work. Commas are removed
             // first, so "1,234.5" reads as 1234.5; signs and exponents are not read.
             var regex = new Regex("\\d+\\.?\\d*");
-            foreach (var match in regex.Matches(FragmentText.Replace(",", string.Empty)))
+            foreach (Match match in regex.Matches(FragmentText.Replace(",", string.Empty)))
             {
                 // Invariant culture, so the decimal separator is always '.'.
-                var fragmentMonoisotopicMass = Convert.ToDouble(((Match)match).Value, CultureInfo.InvariantCulture);
+                var fragmentMonoisotopicMass = Convert.ToDouble(match.Value, CultureInfo.InvariantCulture);
                 if (IsPlusOneChargeMass)
                 {
                     fragmentMonoisotopicMass -= proton;
