@@ -361,8 +361,8 @@ namespace ProSightLite.FileHandling
                             // as specified only when it is not zero.
                             experiment.hypothesis.nTerminalCustomModification = new customTerminalModification
                             {
-                                name = proSightModification.Name != "Custom Mass" ? proSightModification.Name : null,
-                                color = proSightModification.ModificationType?.Color != "ffa500"
+                                name = proSightModification.Name != ProSightLiteCustomModification.DefaultName ? proSightModification.Name : null,
+                                color = proSightModification.ModificationType?.Color != ProSightLiteCustomModification.DefaultColor
                                     ? proSightModification.ModificationType.Color
                                     : null,
                                 averageMass = proSightModification.CustomAverageMass,
@@ -394,8 +394,8 @@ namespace ProSightLite.FileHandling
                         {
                             experiment.hypothesis.cTerminalCustomModification = new customTerminalModification
                             {
-                                name = proSightModification.Name != "Custom Mass" ? proSightModification.Name : null,
-                                color = proSightModification.ModificationType?.Color != "ffa500" ? proSightModification.ModificationType.Color : null,
+                                name = proSightModification.Name != ProSightLiteCustomModification.DefaultName ? proSightModification.Name : null,
+                                color = proSightModification.ModificationType?.Color != ProSightLiteCustomModification.DefaultColor ? proSightModification.ModificationType.Color : null,
                                 averageMass = proSightModification.CustomAverageMass,
                                 averageMassSpecified = proSightModification.CustomAverageMass != 0,
                                 monoisotopicMass = proSightModification.CustomMonoisotopicMass
@@ -433,10 +433,10 @@ namespace ProSightLite.FileHandling
                             internalCustomModifications.Add(
                                 new pcsDataSetExperimentHypothesisCustomModification
                                 {
-                                    name = proSightModification.Name != "Custom Mass"
+                                    name = proSightModification.Name != ProSightLiteCustomModification.DefaultName
                                         ? proSightModification.Name
                                         : null,
-                                    color = proSightModification.ModificationType?.Color != "ffa500"
+                                    color = proSightModification.ModificationType?.Color != ProSightLiteCustomModification.DefaultColor
                                         ? proSightModification.ModificationType.Color
                                         : null,
                                     averageMass = proSightModification.CustomAverageMass,

@@ -205,7 +205,7 @@ namespace ProSightLite.ViewModels
 
                 if (HasStartupFile())
                 {
-                    var filename = System.Windows.Application.Current.Properties["StartupFilename"].ToString();
+                    var filename = System.Windows.Application.Current.Properties[App.StartupFilenamePropertyName].ToString();
 
                     // Invoke blocks this pool thread until the file has been opened on the UI
                     // thread, because OpenFile shows dialogs and changes bound properties.
@@ -241,7 +241,7 @@ namespace ProSightLite.ViewModels
             // With no application, this counts as having a startup file, so ResetUserInterface
             // never turns the welcome screen back on.
             if (System.Windows.Application.Current == null) return true;
-            return System.Windows.Application.Current.Properties["StartupFilename"] != null;
+            return System.Windows.Application.Current.Properties[App.StartupFilenamePropertyName] != null;
         }
 
         private void CreateInformationProvider()
